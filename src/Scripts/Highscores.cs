@@ -1,4 +1,6 @@
 using UnityEngine;
+using System.Collections.Generic;
+using System.Linq;
 
 public struct Highscore
 {
@@ -9,4 +11,40 @@ public struct Highscore
 		username = _username;
 		score = _score;
 	}
+}
+
+public class Highscores : MonoBehaviour
+{
+    private static Highscores _instance;
+
+    public static Highscores instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                _instance = FindObjectOfType<Highscores>();
+            }
+
+            return _instance;
+        }
+    }
+
+    public Highscore[] highscoresList;
+
+    void Start()
+    {
+        highscoresList = PlayerPrefs.GetString("highscores").Split('\n')
+            .Where(line => line != string.Empty)
+            .Select(line => new Highscore(line.Substring(line.IndexOf(' ') + 1), int.Parse(line.Substring(0, line.IndexOf(' ')))))
+            .ToArray();
+    }
+
+    public void AddNewHighscore(string username, int score, int maxEntries)
+    {
+        var list = new List<Highscore>(highscoresList) { new Highscore(username, score) };
+        highscoresList = list.OrderByDescending(h => h.score).Take(maxEntries).ToArray();
+        PlayerPrefs.SetString("highscores", string.Join("\n", highscoresList.Select(h => h.score + " " + h.username)));
+        GameManager.instance.once = true;
+    }
 }
