@@ -96,10 +96,7 @@ public struct Quaternion
     }
 
     // Unity's order: z first, then x, then y.
-    public static Quaternion Euler(Vector3 euler)
-    {
-        return AngleAxis(euler.y, Vector3.up) * AngleAxis(euler.x, Vector3.right) * AngleAxis(euler.z, Vector3.forward);
-    }
+    public static Quaternion Euler(Vector3 euler) => AngleAxis(euler.y, Vector3.up) * AngleAxis(euler.x, Vector3.right) * AngleAxis(euler.z, Vector3.forward);
 
     // Each angle in [0, 360).
     public Vector3 eulerAngles
@@ -125,11 +122,7 @@ public struct Quaternion
         Vector3 from = fromDirection.normalized, to = toDirection.normalized;
         Vector3 axis = Vector3.Cross(from, to);
         float w = 1 + Vector3.Dot(from, to);
-        if (w < 1e-6f && to.magnitude > 0)
-        {
-            axis = Vector3.Cross(from, Vector3.right).magnitude > 1e-3f ? Vector3.Cross(from, Vector3.right) : Vector3.Cross(from, Vector3.up);
-            w = 0;
-        }
+        if (w < 1e-6f && to.magnitude > 0) axis = Vector3.Cross(from, Math.Abs(from.x) < 0.9f ? Vector3.right : Vector3.up);
         return new Quaternion(axis.x, axis.y, axis.z, w).normalized;
     }
 }
@@ -176,13 +169,5 @@ public static class Random
         }
     }
 
-    public static Vector3 onUnitSphere
-    {
-        get
-        {
-            Vector3 v;
-            do v = insideUnitSphere; while (v.magnitude < 1e-3f);
-            return v.normalized;
-        }
-    }
+    public static Vector3 onUnitSphere => insideUnitSphere.normalized;
 }

@@ -7,6 +7,11 @@ using System.Reflection;
 
 namespace UnityEngine;
 
+static class Members
+{
+    internal const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+}
+
 public class Object
 {
     public string name;
@@ -24,12 +29,8 @@ public class Object
     public static void Destroy(Object obj) { Destroy(obj, 0); }
     public static void Destroy(Object obj, float t) { Application.destroys.Add(new KeyValuePair<Object, double>(obj, Time.now + t)); }
 
-    public static T[] FindObjectsOfType<T>() where T : Object
-    {
-        return GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().Where(c => !c.destroyed).ToArray();
-    }
-
-    public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
+    public static T[] FindObjectsOfType<T>() where T : Object => GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().Where(c => !c.destroyed).ToArray();
+    public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
     // A new copy of the prefab in the scene; references to the prefab's own parts point at the copy's parts.
     public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
@@ -40,7 +41,7 @@ public class Object
         copy.transform.rotation = rotation;
         foreach (var c in map.Values.OfType<MonoBehaviour>())
             for (var t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                foreach (var f in t.GetFields(Members.Declared))
                     if (f.GetValue(c) is Object v && map.TryGetValue(v, out Object part)) f.SetValue(c, part);
         return copy;
     }
@@ -133,7 +134,7 @@ public class Behaviour : Component
     {
         for (var t = GetType(); t != null; t = t.BaseType)
         {
-            var m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+            var m = t.GetMethod(message, Members.Declared, null, Type.EmptyTypes, null);
             if (m != null)
             {
                 m.Invoke(this, BindingFlags.DoNotWrapExceptions, null, null, null);
@@ -184,14 +185,14 @@ public class Transform : Component
 
     public Vector3 position
     {
-        get { return parent == null ? localPosition : parent.position + parent.rotation * localPosition; }
-        set { localPosition = parent == null ? value : Quaternion.Inverse(parent.rotation) * (value - parent.position); }
+        get => parent == null ? localPosition : parent.position + parent.rotation * localPosition;
+        set => localPosition = parent == null ? value : Quaternion.Inverse(parent.rotation) * (value - parent.position);
     }
 
     public Quaternion rotation
     {
-        get { return parent == null ? localRotation : parent.rotation * localRotation; }
-        set { localRotation = parent == null ? value.normalized : Quaternion.Inverse(parent.rotation) * value.normalized; }
+        get => parent == null ? localRotation : parent.rotation * localRotation;
+        set => localRotation = parent == null ? value.normalized : Quaternion.Inverse(parent.rotation) * value.normalized;
     }
 
     public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
