@@ -93,7 +93,7 @@ public static class Player
         if (ui.gameoverUI.activeSelf)
         {
             s.AppendLine($"game over: score {ui.gameoverScoreUI.text}  {ui.gameoverLevelUI.text}  best {ui.gameoverHiscoreUI.text}  "
-                + (ui.newBestGameoverUI.activeSelf ? $"new best! your name: [{ui.usernameUI.text}]" : "press any key"));
+                + (ui.newBestGameoverUI.activeSelf ? $"new best! your name: [{ui.usernameUI.text}] {ui.usernameUI.GetComponent<Animator>().state}" : "press any key"));
         }
         var crosshair = Object.FindObjectOfType<Crosshair>();
         s.AppendLine($"crosshair at {Pixel(crosshair.transform.position)}{(crosshair.dot.color.Equals(crosshair.dotHighlightColor) ? ", highlighted" : "")}");
@@ -147,6 +147,7 @@ public static class Player
         ground.center = new Vector3(0, -0.04f, 0);
         ground.size = new Vector3(4, 0.1f, 4);
 
+        Make<Highscores>("Highscores");
         Make<GameManager>("Game Manager").lights = Enumerable.Range(1, 6).Select(i => Make<Light>("Light " + i)).ToArray();
 
         var ui = Make<UIManager>("UI Manager");

@@ -156,6 +156,27 @@ public class GameTests
     }
 
     [Fact]
+    public void GameOverSavesANewBestUnderANameAndALowerScoreOnceAsMrLoser()
+    {
+        PlayerPrefs.DeleteAll();
+        StartGame(8);
+        At("click", Shifter.transform.position);
+        int best = (int)GameManager.instance.score;
+        Assert.Contains("new best! your name: []", Player.Play("wait 70"));
+        Player.Play("submit");
+        Assert.Equal("namehere", UIManager.instance.usernameUI.GetComponent<Animator>().state);
+        Assert.Equal("", PlayerPrefs.GetString("highscores"));
+        Player.Play("type Ann");
+        Player.Play("submit");
+        Assert.Contains($"Level 1  best {best}", Player.Play("wait 1.1"));
+        Assert.Contains($"best {best}  press any key", Player.Play("wait 62"));
+        Assert.Equal($"{best} Ann\n0 Mr Loser", PlayerPrefs.GetString("highscores"));
+        Player.Play("key Space");
+        Assert.Contains("Level 1", Player.Play("wait 1.1"));
+        Assert.False(GameManager.instance.gameover);
+    }
+
+    [Fact]
     public void TheHudShowsTimeScoreLevelAndANewTipEveryFiveSeconds()
     {
         StartGame(7);

@@ -60,6 +60,11 @@ public class UIManager : MonoBehaviour
         scoreUI.text = gameoverScoreUI.text = ((int)GameManager.instance.score).ToString();
 
         levelUI.text = gameoverLevelUI.text = "Level " + GameManager.instance.level.ToString();
+
+        if (Highscores.instance.highscoresList != null && Highscores.instance.highscoresList.Length > 0)
+        {
+            hiscoreUI.text = gameoverHiscoreUI.text = Highscores.instance.highscoresList[0].score.ToString();
+        }
     }
 
     void SetTips()
