@@ -177,6 +177,22 @@ public class GameTests
     }
 
     [Fact]
+    public void EscapePausesWithTheGunSilentAndSpaceThenGoesBackToTheMenu()
+    {
+        StartGame(9);
+        Player.Play("key Escape");
+        string screen = At("click", Alone(c => true).transform.position);
+        Assert.Contains("panels: pause", screen);
+        Assert.DoesNotContain("dead", screen);
+        Player.Play("key Escape");
+        Assert.Contains("panels: game", Player.Play("wait 0.1"));
+        Player.Play("key Escape");
+        Assert.StartsWith("main menu", Player.Play("key Space"));
+        Player.Play("key A");
+        Assert.Equal(1, Application.loadedLevel);
+    }
+
+    [Fact]
     public void TheHudShowsTimeScoreLevelAndANewTipEveryFiveSeconds()
     {
         StartGame(7);

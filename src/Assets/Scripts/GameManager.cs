@@ -97,6 +97,10 @@ public class GameManager : MonoBehaviour
             UIManager.instance.gameoverUI.SetActive(false);
             UIManager.instance.pauseUI.SetActive(false);
             Time.timeScale = 1;
+            if (Input.GetKeyDown(KeyCode.Escape))
+            {
+                paused = true;
+            }
         }
 
         if (gameover)
