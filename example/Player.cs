@@ -51,7 +51,7 @@ public static class Player
             switch (words[0])
             {
                 case "key":
-                    Input.keysDown.Add(Enum.Parse<KeyCode>(rest));
+                    Input.keysDown.Add(Enum.Parse<KeyCode>(rest, true));
                     break;
                 case "move":
                 case "click":
