@@ -36,7 +36,8 @@ public class Highscores : MonoBehaviour
     {
         highscoresList = PlayerPrefs.GetString("highscores").Split('\n')
             .Where(line => line != string.Empty)
-            .Select(line => new Highscore(line.Substring(line.IndexOf(' ') + 1), int.Parse(line.Substring(0, line.IndexOf(' ')))))
+            .Select(line => line.Split(' ', 2))
+            .Select(parts => new Highscore(parts[1], int.Parse(parts[0])))
             .ToArray();
     }
 

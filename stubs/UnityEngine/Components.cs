@@ -111,7 +111,7 @@ public static class NavMesh
 
     public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
     {
-        return targetPosition.x >= xMin && targetPosition.x <= xMax && targetPosition.z >= zMin && targetPosition.z <= zMax;
+        return SamplePosition(targetPosition, out NavMeshHit hit, 0, areaMask);
     }
 
     public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)

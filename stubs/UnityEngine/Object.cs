@@ -7,13 +7,9 @@ using System.Reflection;
 
 namespace UnityEngine;
 
-static class Members
-{
-    internal const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-}
-
 public class Object
 {
+    internal const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
     public string name;
     internal bool destroyed;
 
@@ -41,7 +37,7 @@ public class Object
         copy.transform.rotation = rotation;
         foreach (var c in map.Values.OfType<MonoBehaviour>())
             for (var t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-                foreach (var f in t.GetFields(Members.Declared))
+                foreach (var f in t.GetFields(Declared))
                     if (f.GetValue(c) is Object v && map.TryGetValue(v, out Object part)) f.SetValue(c, part);
         return copy;
     }
@@ -134,7 +130,7 @@ public class Behaviour : Component
     {
         for (var t = GetType(); t != null; t = t.BaseType)
         {
-            var m = t.GetMethod(message, Members.Declared, null, Type.EmptyTypes, null);
+            var m = t.GetMethod(message, Declared, null, Type.EmptyTypes, null);
             if (m != null)
             {
                 m.Invoke(this, BindingFlags.DoNotWrapExceptions, null, null, null);
