@@ -184,8 +184,12 @@ public class GameTests
         string screen = At("click", Alone(c => true).transform.position);
         Assert.Contains("panels: pause", screen);
         Assert.DoesNotContain("dead", screen);
+        float left = GameManager.instance.timeLeft;
+        Player.Play("wait 2");
+        Assert.Equal(left, GameManager.instance.timeLeft);
         Player.Play("key Escape");
         Assert.Contains("panels: game", Player.Play("wait 0.1"));
+        Assert.True(GameManager.instance.timeLeft < left);
         Player.Play("key Escape");
         Assert.StartsWith("main menu", Player.Play("key Space"));
         Player.Play("key A");

@@ -19,7 +19,7 @@ public static class Application
 
     internal static void Schedule(Object owner, double at, Action run) { timers.Add(new Timer { owner = owner, at = at, run = run }); }
 
-    // One frame of 0.02 s of game time, scaled by Time.timeScale.
+    // One frame of 0.02 s of game time, scaled by Time.timeScale, with one fixed step unless the time stands still.
     public static void RunFrame()
     {
         Time.deltaTime = 0.02f * Time.timeScale;
@@ -30,7 +30,7 @@ public static class Application
             b.started = true;
             b.Send("Start");
         }
-        foreach (var b in behaviours.Where(b => b.running && b.started)) b.Send("FixedUpdate");
+        foreach (var b in behaviours.Where(b => b.running && b.started && Time.timeScale > 0)) b.Send("FixedUpdate");
         foreach (var b in behaviours.Where(b => b.running && b.started)) b.Send("Update");
         foreach (var t in timers.Where(t => t.at <= Time.now).ToArray())
         {

@@ -13,7 +13,7 @@ public class CameraController : MonoBehaviour
     private bool canChangeAngle = true;
     private bool toLeft;
 
-    private void FixedUpdate()
+    private void Update()
     {
         if (canChangeAngle && !GameManager.instance.gameover)
         {

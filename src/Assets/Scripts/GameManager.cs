@@ -73,13 +73,14 @@ public class GameManager : MonoBehaviour
         NextLevelTransition();
     }
 
-    void FixedUpdate()
+    void Update()
     {
         if (paused) 
         {
             UIManager.instance.gameUI.SetActive(false); 
             UIManager.instance.gameoverUI.SetActive(false); 
             UIManager.instance.pauseUI.SetActive(true);
+            Time.timeScale = 0;
             if (Input.GetKeyDown(KeyCode.Escape))
             {
                 paused = false;

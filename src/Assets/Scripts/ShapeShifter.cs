@@ -22,7 +22,7 @@ public class ShapeShifter : Citizen
 
             if (curCitizenState != CitizenState.Panic)
             {
-                var ray = new Ray(transform.position, Camera.main.transform.position);
+                var ray = new Ray(transform.position, Camera.main.transform.position - transform.position);
                 RaycastHit hit;
                 if (Physics.Raycast(ray, out hit, 1000))
                 {
