@@ -30,7 +30,7 @@ public static class Application
             b.started = true;
             b.Send("Start");
         }
-        foreach (var b in behaviours.Where(b => b.running && b.started && Time.timeScale > 0)) b.Send("FixedUpdate");
+        if (Time.timeScale > 0) foreach (var b in behaviours.Where(b => b.running && b.started)) b.Send("FixedUpdate");
         foreach (var b in behaviours.Where(b => b.running && b.started)) b.Send("Update");
         foreach (var t in timers.Where(t => t.at <= Time.now).ToArray())
         {
