@@ -60,8 +60,6 @@ public class CameraController : MonoBehaviour
             }
         }
 
-        var cam = Camera.main;
-
         if (Input.GetAxis("Mouse ScrollWheel") < 0) // back
         {
             if (Camera.main.fieldOfView <= 125)

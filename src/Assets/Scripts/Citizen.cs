@@ -94,8 +94,7 @@ public class Citizen : MonoBehaviour
 
                 if (!hasTargetPos)
                 {
-                    NavMeshPath path;
-                    path = new NavMeshPath();
+                    var path = new NavMeshPath();
                     do
                     {
                         targetPos = new Vector3(Random.Range(-2f, 2f), 0, Random.Range(-2f, 2f));
@@ -131,8 +130,6 @@ public class Citizen : MonoBehaviour
 
                 if (!hasTargetPos)
                 {
-                    NavMeshPath path;
-                    path = new NavMeshPath();
                     targetPos = new Vector3(transform.position.x + Random.onUnitSphere.x * 0.4f, 0,
                                             transform.position.z + Random.onUnitSphere.z * 0.4f);
                     hasTargetPos = true;

@@ -223,16 +223,12 @@ public class GameManager : MonoBehaviour
             createdCitizens[i] = Instantiate(r == 0 ? dogPrefab : humanPrefab, Vector3.zero, Quaternion.identity) as GameObject;
         }
 
-        NavMeshPath path;
-        path = new NavMeshPath();
-
         foreach (GameObject citizen in createdCitizens)
         {
             Vector3 tempSpawnPosition = new Vector3(Random.Range(-2f, 2f), 0, Random.Range(-2f, 2f));
             NavMeshHit nearestPoint;
             NavMesh.SamplePosition(tempSpawnPosition, out nearestPoint, 2, 1);
-            var samplePosition = nearestPoint.position;
-            citizen.transform.position = samplePosition;
+            citizen.transform.position = nearestPoint.position;
         }
 
         if (level * 2 <= lights.Length)
