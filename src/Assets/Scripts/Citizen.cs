@@ -8,7 +8,7 @@ public class Citizen : MonoBehaviour
     private bool dead;
 
     protected float minIdleTime = 2f, maxIdleTime = 10f;
-    protected float idleTime, curTime;
+    protected float idleTime, idleStartTime;
     protected Vector3 targetPos;
     protected bool hasTargetPos;
 
@@ -83,7 +83,7 @@ public class Citizen : MonoBehaviour
         {
             case CitizenState.Idle:
                 animator.SetInteger("AnimIndex", 0);
-                if (Time.time - curTime > idleTime)
+                if (Time.time - idleStartTime > idleTime)
                 {
                     curCitizenState = CitizenState.Walk;
                 }
@@ -110,7 +110,7 @@ public class Citizen : MonoBehaviour
                     curCitizenState = CitizenState.Idle;
 
                     idleTime = Random.Range(minIdleTime, maxIdleTime);
-                    curTime = Time.time;
+                    idleStartTime = Time.time;
                 }
                 break;
 

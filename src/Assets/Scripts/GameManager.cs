@@ -204,15 +204,15 @@ public class GameManager : MonoBehaviour
         shiftScript.intelligence = level;
         shiftScript.curCitizenType = Random.Range(0, 2) == 0 ? Citizen.CitizenType.Dog : Citizen.CitizenType.Human;
 
-        int dogCreated = 0;
+        int humansCreated = 0;
         for (int i = 1; i < population; i++)
         {
             int r = Random.Range(0, 2);
-            if (dogCreated < population * 4 / 5)
+            if (humansCreated < population * 4 / 5)
             {
                 if (r == 1)
                 {
-                    dogCreated++;
+                    humansCreated++;
                 }
             }
             else

@@ -5,7 +5,7 @@ public class ShapeShifter : Citizen
 {
     public float intelligence;
     float chanceToShift;
-    float timeElapsedSinceShift = 10;
+    float lastShiftTime = 10;
 
     protected override void Start()
     {
@@ -36,7 +36,7 @@ public class ShapeShifter : Citizen
                     }
                 }
 
-                if (Time.time - timeElapsedSinceShift > intelligence * 2)
+                if (Time.time - lastShiftTime > intelligence * 2)
                 {
                     chanceToShift = 80f;
                 }
@@ -52,7 +52,7 @@ public class ShapeShifter : Citizen
 
     public void ShapeShift()
     {
-        timeElapsedSinceShift = Time.time;
+        lastShiftTime = Time.time;
         switch (curCitizenType)
         {
             case CitizenType.Human:

@@ -51,11 +51,11 @@ public class UIManager : MonoBehaviour
 
     void Update()
     {
-        int intTime = (int)GameManager.instance.timeLeft % 60;
-        string String_Time = intTime.ToString();
+        int seconds = (int)GameManager.instance.timeLeft % 60;
+        string secondsText = seconds.ToString();
 
-        string addString = (int)GameManager.instance.timeLeft % 60 < 10 ? "0" + String_Time : String_Time;
-        timeUI.text = (int)GameManager.instance.timeLeft / 60 + ":" + addString;
+        string paddedSeconds = seconds < 10 ? "0" + secondsText : secondsText;
+        timeUI.text = (int)GameManager.instance.timeLeft / 60 + ":" + paddedSeconds;
 
         scoreUI.text = gameoverScoreUI.text = ((int)GameManager.instance.score).ToString();
 
