@@ -107,6 +107,7 @@ public class Camera : Behaviour
 // The walkable area is a rectangle on y = 0 that the host sets.
 public static class NavMesh
 {
+    public const int AllAreas = -1;
     public static float xMin, xMax, zMin, zMax;
 
     public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)

@@ -43,16 +43,6 @@ public struct Vector3
     }
 }
 
-public struct Vector2
-{
-    public float x, y;
-
-    public Vector2(float x, float y) { this.x = x; this.y = y; }
-
-    public static Vector2 up => new Vector2(0, 1);
-    public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-}
-
 public struct Quaternion
 {
     public float x, y, z, w;
@@ -130,7 +120,6 @@ public struct Quaternion
 public static class Mathf
 {
     public static float Abs(float f) => Math.Abs(f);
-    public static float Round(float f) => (float)Math.Round(f);
 }
 
 public struct Color

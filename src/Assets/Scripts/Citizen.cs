@@ -98,7 +98,7 @@ public class Citizen : MonoBehaviour
                     do
                     {
                         targetPos = new Vector3(Random.Range(-2f, 2f), 0, Random.Range(-2f, 2f));
-                    } while (!NavMesh.CalculatePath(transform.position, targetPos, -1, path));
+                    } while (!NavMesh.CalculatePath(transform.position, targetPos, NavMesh.AllAreas, path));
 
                     hasTargetPos = true;
                     navMeshAgent.SetDestination(targetPos);

@@ -184,7 +184,7 @@ public class GameManager : MonoBehaviour
             Destroy(lastCitizen.gameObject);
         }
 
-        timeLeft = 60 - 0 * level / 10 + level * 5;
+        timeLeft = 60 + level * 5;
         level++;
 
         if (level % 10 == 0)
@@ -193,7 +193,7 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            population = (int)Mathf.Round((10 + (level / 10)) * population / 8);
+            population = (10 + level / 10) * population / 8;
         }
             
 

@@ -27,7 +27,7 @@ public class Sniper : MonoBehaviour
         if (!GameManager.instance.gameover && !GameManager.instance.paused)
         {
             var ray = sniperCam.ScreenPointToRay(Input.mousePosition);
-            var groundPlane = new Plane(Vector2.up, Vector3.up * 0);
+            var groundPlane = new Plane(Vector3.up, Vector3.zero);
             float rayDistance;
 
             if (groundPlane.Raycast(ray, out rayDistance))
